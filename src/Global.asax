@@ -1,0 +1,1 @@
+<%@ Application Inherits="WelreVan.FLU.DiffTool.WebApiApplication" %>
