@@ -12,7 +12,7 @@ if [ -z "$(sql "SELECT 1 FROM pg_database WHERE datname='difftool'")" ]; then
   PGPASSWORD=difftool psql -qh 127.0.0.1 -U difftool difftool -f src/schema.sql
 fi
 mkdir -p $run
-pkill -f "$run/nginx.conf|applications=/:$PWD/src" && sleep 1 || true
+pkill -f "$run/nginx.conf|tcp:127.0.0.1:9000" && sleep 1 || true
 echo "events {} http { server { listen 127.0.0.1:$PORT; root $PWD/src; location / {
   include /etc/nginx/fastcgi_params; fastcgi_param PATH_INFO \"\";
   fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; fastcgi_pass 127.0.0.1:9000; } } }" > $run/nginx.conf
