@@ -27,6 +27,7 @@ checks = {
     "histories in saved order, with who saved each": [(h["Id"], h["User"]["Name"]) for h in call("DiffSelection?jobGuid=" + JOB)["JobHistories"]] == [(2, "Ann"), (1, "Bob")],
     "diff of two histories": lines(diff("2", "1")) == [(0, "a"), (1, "b"), (2, "B")],
     "a history against the current report": lines(diff("2", "null")) == [(0, "a"), (0, "b"), (2, "<i>")],
+    "number or omitted history": lines(call("ReportDiff", {"reportGuid": JOB, "jobHistory1": 2})) == lines(diff("2", "null")),
     "HTML escaped": "\\u003ci\\u003e" in diff("2", "null"),
     "malformed guid: 400": call("DiffSelection?jobGuid=nope") == 400,
 }

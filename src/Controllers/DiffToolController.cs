@@ -62,14 +62,14 @@ namespace WelreVan.FLU.DiffTool.Controllers
                 // here.
                 _Logger.Info("Enter for job {0}", reportGuid);
                 int? jobHistory1 = null;
-                // A JSON null arrives as a token whose Value is compared with the text "null";
-                // only then is the history left null, meaning no history version is chosen.
-                if (json["jobHistory1"].Value != "null")
+                // The token is compared as text with "null"; that text, a JSON null or a missing
+                // key leaves the history null, meaning no history version is chosen.
+                if ((string)json["jobHistory1"] != "null")
                 {
                     jobHistory1 = json["jobHistory1"];
                 }
                 int? jobHistory2 = null;
-                if (json["jobHistory2"].Value != "null")
+                if ((string)json["jobHistory2"] != "null")
                 {
                     jobHistory2 = json["jobHistory2"];
                 }
