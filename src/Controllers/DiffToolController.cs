@@ -14,7 +14,7 @@ namespace WelreVan.FLU.DiffTool.Controllers
     {
         /// <summary>
         /// User list shared by all requests; a cache miss loads every user from the database and
-        /// the array is kept for the 5.0 passed below.
+        /// the array is kept for 5.0 minutes.
         /// </summary>
         private static User[] Users
         {
